@@ -1,0 +1,11 @@
+namespace XMLImporter
+{
+    public enum XMLConverterSpecialCondition
+    {
+        None,
+        ForChromebooks,
+        ForMicrosoftGraphUsers
+    }
+
+
+}
