@@ -57,6 +57,10 @@ namespace XMLImporter
                         if (value != null)
                         {
                             Type type2 = value.GetType();
+                            if (this.FieldExists(recordset, property.Name))
+                            {
+                                recordset.Fields[property.Name].Value = this.RemoveSpecialCharacters(value.ToString());
+                            }
                             if (this.IsList(value) && ((System.Collections.IList)value).Count > 0)
                             {
                                 string text = string.Empty;
@@ -79,10 +83,6 @@ namespace XMLImporter
                             if (this._xMLConverterSpecialCondition != XMLConverterSpecialCondition.None)
                             {
                                 this.CheckSpecialCondition(recordset, property, value);
-                            }
-                            if (this.FieldExists(recordset, property.Name))
-                            {
-                                recordset.Fields[property.Name].Value = this.RemoveSpecialCharacters(value.ToString());
                             }
                         }
                         else if (this.FieldExists(recordset, property.Name))
