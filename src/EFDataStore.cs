@@ -24,7 +24,7 @@ namespace XMLImporter
             MqEventLog.LogError("ClearAsync: ");
             await Task.Run(() =>
             {
-                SessionGsuite.Credentials = null;
+                SessionGsuite.Credentials = new List<Item>();
             });
         }
 
@@ -37,7 +37,7 @@ namespace XMLImporter
 
             await Task.Run(() =>
             {
-                var itemOld = SessionGsuite.Credentials.Where(y => y.Key == key).FirstOrDefault();
+                var itemOld = SessionGsuite.Credentials.Where(y => y.Key == GenerateStoredKey(key, typeof(T))).FirstOrDefault();
                 SessionGsuite.Credentials.Remove(itemOld);
             });
         }

@@ -39,6 +39,7 @@ namespace XMLImporter
                 mobileDevices = await Task.Run(() =>
                 {
 
+                    _service = _service ?? AuthGoogleDirectory();
                     if (_service != null)
                     {
                         var value = _service.Mobiledevices.List(_user);
@@ -79,6 +80,7 @@ namespace XMLImporter
                 chromeOsDevices = await Task.Run(() =>
                 {
 
+                    _service = _service ?? AuthGoogleDirectory();
                     if (_service != null)
                     {
                         var value = _service.Chromeosdevices.List(_user);
@@ -115,6 +117,7 @@ namespace XMLImporter
             IList<User> users = null;
             try
             {
+                _service = _service ?? AuthGoogleDirectory();
                 if (_service != null)
                 {
                     var request = _service.Users.List();
