@@ -104,20 +104,10 @@ namespace XMLImporter.Tests
         public void EmptyList_WritesNoFileAndLogsTheError()
         {
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
-            var log = new StringWriter();
-            var error = Console.Error;
-            Console.SetError(log);
-            try
-            {
-                new Converter(XMLConverterSpecialCondition.None).ConvertToVNXML(file, new List<MobileDevice>());
-            }
-            finally
-            {
-                Console.SetError(error);
-            }
+            var log = ErrorLog.Capture(() => new Converter(XMLConverterSpecialCondition.None).ConvertToVNXML(file, new List<MobileDevice>()));
 
             Assert.False(File.Exists(file));
-            Assert.Contains("ArgumentOutOfRangeException", log.ToString());
+            Assert.Contains("ArgumentOutOfRangeException", log);
         }
     }
 }
