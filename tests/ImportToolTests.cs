@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace XMLImporter.Tests
@@ -31,12 +32,12 @@ namespace XMLImporter.Tests
         private const string Tool = @"C:\Program Files (x86)\ExampleVendor\ConnectTools\MqAccounts.exe";
 
         [Fact]
-        public void Run_StartsTheToolWithTheRuleId()
+        public async Task Run_StartsTheToolWithTheRuleId()
         {
             File.Delete(Tool);
             File.CreateSymbolicLink(Tool, Path.Combine(AppContext.BaseDirectory, "MqAccounts.sh"));
 
-            new ImportTool().Run("7").Wait();
+            await new ImportTool().Run("7");
 
             Assert.Equal("/RuleID 7", File.ReadLines("MqAccounts.log").Last());
         }
