@@ -64,7 +64,7 @@ namespace XMLImporter
                             if (this.IsList(value) && ((System.Collections.IList)value).Count > 0)
                             {
                                 string text = string.Empty;
-                                object obj = System.Linq.Enumerable.FirstOrDefault<object>((System.Collections.Generic.IEnumerable<object>)property.GetValue(sourceObject2));
+                                object obj = System.Linq.Enumerable.FirstOrDefault<object>(System.Linq.Enumerable.Cast<object>((System.Collections.IList)property.GetValue(sourceObject2)));
                                 if (XMLImporter.Converter.TryCast<string>(obj, out text))
                                 {
                                     if (this.FieldExists(recordset, property.Name))
@@ -94,6 +94,7 @@ namespace XMLImporter
                     num++;
                 }
                 recordset.Save(outputFileName, PersistFormatEnum.adPersistXML);
+                recordset.Close();
                 MqEventLog.LogWarning("outputFileName:" + outputFileName.ToString());
             }
             catch (Exception ex)

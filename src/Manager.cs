@@ -1,11 +1,13 @@
 using Google.Apis.Admin.Directory.directory_v1;
 using Google.Apis.Admin.Directory.directory_v1.Data;
 using Google.Apis.Auth.OAuth2;
+using Google.Apis.Requests;
 using Google.Apis.Services;
 using Google.Apis.Util.Store;
 using MqUtilsNET;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -46,10 +48,10 @@ namespace XMLImporter
                         value.MaxResults = 50;
                         value.OrderBy = MobiledevicesResource.ListRequest.OrderByEnum.DeviceId;
                         value.Projection = MobiledevicesResource.ListRequest.ProjectionEnum.Full;
-                        value.Fields = "etag,kind,mobiledevices";
+                        value.Fields = "etag,kind,mobiledevices,nextPageToken";
                         value.Key = _key;
 
-                        mobileDevices = value.Execute().Mobiledevices;
+                        mobileDevices = new PageStreamer<MobileDevice, MobiledevicesResource.ListRequest, MobileDevices, string>((request, token) => request.PageToken = token, page => page.NextPageToken, page => page.Mobiledevices).Fetch(value).ToList();
 
                     }
 
@@ -89,7 +91,7 @@ namespace XMLImporter
                         value.Projection = ChromeosdevicesResource.ListRequest.ProjectionEnum.Full;
                         value.Key = _key;
 
-                        chromeOsDevices = value.Execute().Chromeosdevices;
+                        chromeOsDevices = new PageStreamer<ChromeOsDevice, ChromeosdevicesResource.ListRequest, ChromeOsDevices, string>((request, token) => request.PageToken = token, page => page.NextPageToken, page => page.Chromeosdevices).Fetch(value).ToList();
 
                     }
 
@@ -126,7 +128,7 @@ namespace XMLImporter
                     request.OrderBy = UsersResource.ListRequest.OrderByEnum.Email;
                     request.Projection = UsersResource.ListRequest.ProjectionEnum.Full;
                     request.Key = _key;
-                    users = request.Execute().UsersValue;
+                    users = new PageStreamer<User, UsersResource.ListRequest, Users, string>((listRequest, token) => listRequest.PageToken = token, page => page.NextPageToken, page => page.UsersValue).Fetch(request).ToList();
 
                 }
 

@@ -61,6 +61,11 @@ namespace ADODB
                 xml.Save(writer);
             }
         }
+
+        public void Close()
+        {
+            _rows.Clear();
+        }
     }
 
     public class RecordsetClass : Recordset

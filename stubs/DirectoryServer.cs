@@ -1,6 +1,6 @@
 // Stand-in for the Directory API server, which can't be had here: an HttpListener on a 127.0.0.1 address
 // that its caller gives, answering the three list GETs of the Directory client from a JSON data file
-// ({"mobiledevices": [...], "chromeosdevices": [...], "users": [...]}, as stubs/directory.json).
+// ({"mobiledevices": [...], "chromeosdevices": [...], "users": [...]}, as stubs/directory.json), a page at a time.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -67,11 +67,23 @@ namespace Stubs
                 {
                     records = records.OrderBy(record => (string)record[orderBy == "email" ? "primaryEmail" : orderBy], StringComparer.Ordinal);
                 }
-                if (int.TryParse(request.QueryString["maxResults"], out var maxResults))
+                // A page token is the offset of the page's first record; a page holds 100 unless maxResults says less.
+                int.TryParse(request.QueryString["pageToken"], out var start);
+                if (!int.TryParse(request.QueryString["maxResults"], out var maxResults))
                 {
-                    records = records.Take(maxResults);
+                    maxResults = 100;
                 }
-                body = new JObject { [collection] = new JArray(records) };
+                body = new JObject { [collection] = new JArray(records.Skip(start).Take(maxResults)) };
+                if (start + maxResults < records.Count())
+                {
+                    body["nextPageToken"] = (start + maxResults).ToString();
+                }
+                // fields keeps only the top-level members that it names.
+                var fields = request.QueryString["fields"]?.Split(',');
+                foreach (var member in body.Properties().Where(member => fields != null && !fields.Contains(member.Name)).ToList())
+                {
+                    member.Remove();
+                }
             }
             var bytes = Encoding.UTF8.GetBytes(body.ToString());
             context.Response.ContentType = "application/json; charset=UTF-8";

@@ -72,6 +72,9 @@ namespace Google.Apis.Admin.Directory.directory_v1
         [RequestParameter("key", RequestParameterType.Query)]
         public string Key { get; set; }
 
+        [RequestParameter("pageToken", RequestParameterType.Query)]
+        public string PageToken { get; set; }
+
         [RequestParameter("fields", RequestParameterType.Query)]
         public string Fields { get; set; }
 
@@ -155,17 +158,20 @@ namespace Google.Apis.Admin.Directory.directory_v1.Data
     public class MobileDevices
     {
         public IList<MobileDevice> Mobiledevices { get; set; }
+        public string NextPageToken { get; set; }
     }
 
     public class ChromeOsDevices
     {
         public IList<ChromeOsDevice> Chromeosdevices { get; set; }
+        public string NextPageToken { get; set; }
     }
 
     public class Users
     {
         [JsonProperty("users")]
         public IList<User> UsersValue { get; set; }
+        public string NextPageToken { get; set; }
     }
 
     public class MobileDevice

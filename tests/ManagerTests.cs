@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Google.Apis.Admin.Directory.directory_v1;
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Services;
+using Newtonsoft.Json.Linq;
 using Stubs;
 using Xunit;
 
@@ -51,6 +52,28 @@ namespace XMLImporter.Tests
 
             Assert.Equal(new[] { "m-201", "m-202" }, mobiles.Select(device => device.DeviceId));
             Assert.Equal("handed-in-token", _server.LastToken);
+        }
+
+        [Fact]
+        public async Task EachList_FollowsEveryPage()
+        {
+            // 101 of each: more than one page of users (10), mobile devices (50) and Chrome OS devices (the server's 100).
+            JArray Records(string name, string prefix) => new JArray(Enumerable.Range(1, 101).Select(i => new JObject { [name] = $"{prefix}{i:000}" }));
+            var file = Path.GetTempFileName();
+            File.WriteAllText(file, new JObject { ["mobiledevices"] = Records("deviceId", "m-"), ["chromeosdevices"] = Records("serialNumber", "SN-"), ["users"] = Records("primaryEmail", "u") }.ToString());
+            const string address = "http://127.0.0.1:18932/";
+            using var server = new DirectoryServer(address, file);
+            var manager = new Manager(User, "api-key");
+
+            var mobiles = await manager.GetMobileDevices(new DirectoryService(new BaseClientService.Initializer { BaseUri = address, HttpClientInitializer = GoogleCredential.FromAccessToken("token") }));
+            var chromebooks = await manager.GetChromeOsDevices();
+            var users = manager.GetUsers();
+
+            Assert.Equal(101, mobiles.Select(device => device.DeviceId).Distinct().Count());
+            Assert.Equal(101, chromebooks.Select(device => device.SerialNumber).Distinct().Count());
+            Assert.Equal("u101", users.Last().PrimaryEmail);
+            Assert.Equal(101, users.Count);
+            File.Delete(file);
         }
 
         [Fact]
