@@ -2,6 +2,7 @@ using ADODB;
 using MqCenCore;
 using MqUtilsNET;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -43,17 +44,13 @@ namespace XMLImporter
                 Type type = sourceObject[0].GetType();
                 PropertyInfo[] props = type.GetProperties();
                 props = this.SetFieldsTable(recordset, props);
-                recordset.Open(outputFileName, System.Type.Missing, CursorTypeEnum.adOpenUnspecified, LockTypeEnum.adLockUnspecified, -1);
-                int num = 0;
+                recordset.Open(outputFileName, Type.Missing, CursorTypeEnum.adOpenUnspecified, LockTypeEnum.adLockUnspecified, -1);
                 foreach (T current in sourceObject)
                 {
-                    object sourceObject2 = current;
-                    recordset.AddNew(System.Type.Missing, System.Type.Missing);
-                    PropertyInfo[] array = props;
-                    for (int i = 0; i < array.Length; i++)
+                    recordset.AddNew(Type.Missing, Type.Missing);
+                    foreach (PropertyInfo property in props)
                     {
-                        PropertyInfo property = array[i];
-                        object value = property.GetValue(sourceObject2);
+                        object value = property.GetValue(current);
                         if (value != null)
                         {
                             Type type2 = value.GetType();
@@ -61,11 +58,11 @@ namespace XMLImporter
                             {
                                 recordset.Fields[property.Name].Value = this.RemoveSpecialCharacters(value.ToString());
                             }
-                            if (this.IsList(value) && ((System.Collections.IList)value).Count > 0)
+                            if (this.IsList(value) && ((IList)value).Count > 0)
                             {
                                 string text = string.Empty;
-                                object obj = System.Linq.Enumerable.FirstOrDefault<object>(System.Linq.Enumerable.Cast<object>((System.Collections.IList)property.GetValue(sourceObject2)));
-                                if (XMLImporter.Converter.TryCast<string>(obj, out text))
+                                object obj = ((IList)property.GetValue(current)).Cast<object>().FirstOrDefault();
+                                if (TryCast(obj, out text))
                                 {
                                     if (this.FieldExists(recordset, property.Name))
                                     {
@@ -73,11 +70,11 @@ namespace XMLImporter
                                     }
                                 }
                             }
-                            if (type2 == typeof(System.DateTime))
+                            if (type2 == typeof(DateTime))
                             {
                                 if (this.FieldExists(recordset, property.Name))
                                 {
-                                    recordset.Fields[property.Name].Value = ((System.DateTime)value).ToShortDateString();
+                                    recordset.Fields[property.Name].Value = ((DateTime)value).ToShortDateString();
                                 }
                             }
                             if (this._xMLConverterSpecialCondition != XMLConverterSpecialCondition.None)
@@ -90,12 +87,11 @@ namespace XMLImporter
                             recordset.Fields[property.Name].Value = string.Empty;
                         }
                     }
-                    recordset.Update(System.Type.Missing, System.Type.Missing);
-                    num++;
+                    recordset.Update(Type.Missing, Type.Missing);
                 }
                 recordset.Save(outputFileName, PersistFormatEnum.adPersistXML);
                 recordset.Close();
-                MqEventLog.LogWarning("outputFileName:" + outputFileName.ToString());
+                MqEventLog.LogWarning("outputFileName:" + outputFileName);
             }
             catch (Exception ex)
             {
@@ -121,16 +117,14 @@ namespace XMLImporter
         private PropertyInfo[] SetFieldsTable(Recordset recordset, PropertyInfo[] props)
         {
             List<PropertyInfo> list = new List<PropertyInfo>();
-            recordset.Fields.Append("tSID", DataTypeEnum.adVarChar, 255, FieldAttributeEnum.adFldUnspecified, System.Type.Missing);
+            recordset.Fields.Append("tSID", DataTypeEnum.adVarChar, 255, FieldAttributeEnum.adFldUnspecified, Type.Missing);
             if (this._xMLConverterSpecialCondition == XMLConverterSpecialCondition.ForMicrosoftGraphUsers)
             {
-                PropertyInfo[] array = props;
-                for (int i = 0; i < array.Length; i++)
+                foreach (PropertyInfo propertyInfo in props)
                 {
-                    PropertyInfo propertyInfo = array[i];
                     if (propertyInfo.Name == "BusinessPhones" || propertyInfo.Name == "DisplayName" || propertyInfo.Name == "GivenName" || propertyInfo.Name == "Mail" || propertyInfo.Name == "Surname" || propertyInfo.Name == "UserPrincipalName" || propertyInfo.Name == "Id" || propertyInfo.Name == "JobTitle" || propertyInfo.Name == "MobilePhone" || propertyInfo.Name == "OfficeLocation")
                     {
-                        recordset.Fields.Append(propertyInfo.Name, DataTypeEnum.adVarChar, 255, FieldAttributeEnum.adFldUnspecified, System.Type.Missing);
+                        recordset.Fields.Append(propertyInfo.Name, DataTypeEnum.adVarChar, 255, FieldAttributeEnum.adFldUnspecified, Type.Missing);
                         list.Add(propertyInfo);
                     }
                 }
@@ -138,18 +132,16 @@ namespace XMLImporter
             }
             else
             {
-                PropertyInfo[] array = props;
-                for (int i = 0; i < array.Length; i++)
+                foreach (PropertyInfo propertyInfo in props)
                 {
-                    PropertyInfo propertyInfo2 = array[i];
-                    recordset.Fields.Append(propertyInfo2.Name, DataTypeEnum.adVarChar, 255, FieldAttributeEnum.adFldUnspecified, System.Type.Missing);
+                    recordset.Fields.Append(propertyInfo.Name, DataTypeEnum.adVarChar, 255, FieldAttributeEnum.adFldUnspecified, Type.Missing);
                 }
             }
             return props;
         }
         private bool IsList(object value)
         {
-            return value is System.Collections.IList || this.IsGenericList(value);
+            return value is IList || this.IsGenericList(value);
         }
         private bool IsGenericList(object value)
         {
@@ -197,7 +189,7 @@ namespace XMLImporter
             MqEventLog.LogWarning("Find Match for AnnotatedLocation: " + text, MqEventLog.EventLogLevel.Trace);
             if (!string.IsNullOrEmpty(text))
             {
-                ChoiceValue choiceValue = (ChoiceValue)System.Linq.Enumerable.FirstOrDefault<IChoiceValue>(System.Linq.Enumerable.ToList<IChoiceValue>(this._VNProject.Fields.GetFieldByName("Location").GetChoiceList().MatchValue("Short_Name", text)));
+                ChoiceValue choiceValue = (ChoiceValue)this._VNProject.Fields.GetFieldByName("Location").GetChoiceList().MatchValue("Short_Name", text).ToList().FirstOrDefault();
                 if (choiceValue != null)
                 {
                     recordset.Fields["AnnotatedLocation"].Value = choiceValue.ID;
@@ -209,10 +201,8 @@ namespace XMLImporter
         private string RemoveSpecialCharacters(string str)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            string text = str;
-            for (int i = 0; i < text.Length; i++)
+            foreach (char c in str)
             {
-                char c = text[i];
                 if ((c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || c == '.' || c == '_' || c == ' ' || c == '@' || c == '-')
                 {
                     stringBuilder.Append(c);
