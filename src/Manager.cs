@@ -44,14 +44,14 @@ namespace XMLImporter
                     _service = _service ?? AuthGoogleDirectory();
                     if (_service != null)
                     {
-                        var value = _service.Mobiledevices.List(_user);
-                        value.MaxResults = 50;
-                        value.OrderBy = MobiledevicesResource.ListRequest.OrderByEnum.DeviceId;
-                        value.Projection = MobiledevicesResource.ListRequest.ProjectionEnum.Full;
-                        value.Fields = "etag,kind,mobiledevices,nextPageToken";
-                        value.Key = _key;
+                        var request = _service.Mobiledevices.List(_user);
+                        request.MaxResults = 50;
+                        request.OrderBy = MobiledevicesResource.ListRequest.OrderByEnum.DeviceId;
+                        request.Projection = MobiledevicesResource.ListRequest.ProjectionEnum.Full;
+                        request.Fields = "etag,kind,mobiledevices,nextPageToken";
+                        request.Key = _key;
 
-                        mobileDevices = new PageStreamer<MobileDevice, MobiledevicesResource.ListRequest, MobileDevices, string>((request, token) => request.PageToken = token, page => page.NextPageToken, page => page.Mobiledevices).Fetch(value).ToList();
+                        mobileDevices = new PageStreamer<MobileDevice, MobiledevicesResource.ListRequest, MobileDevices, string>((listRequest, token) => listRequest.PageToken = token, page => page.NextPageToken, page => page.Mobiledevices).Fetch(request).ToList();
 
                     }
 
@@ -85,13 +85,13 @@ namespace XMLImporter
                     _service = _service ?? AuthGoogleDirectory();
                     if (_service != null)
                     {
-                        var value = _service.Chromeosdevices.List(_user);
+                        var request = _service.Chromeosdevices.List(_user);
 
-                        value.OrderBy = ChromeosdevicesResource.ListRequest.OrderByEnum.SerialNumber;
-                        value.Projection = ChromeosdevicesResource.ListRequest.ProjectionEnum.Full;
-                        value.Key = _key;
+                        request.OrderBy = ChromeosdevicesResource.ListRequest.OrderByEnum.SerialNumber;
+                        request.Projection = ChromeosdevicesResource.ListRequest.ProjectionEnum.Full;
+                        request.Key = _key;
 
-                        chromeOsDevices = new PageStreamer<ChromeOsDevice, ChromeosdevicesResource.ListRequest, ChromeOsDevices, string>((request, token) => request.PageToken = token, page => page.NextPageToken, page => page.Chromeosdevices).Fetch(value).ToList();
+                        chromeOsDevices = new PageStreamer<ChromeOsDevice, ChromeosdevicesResource.ListRequest, ChromeOsDevices, string>((listRequest, token) => listRequest.PageToken = token, page => page.NextPageToken, page => page.Chromeosdevices).Fetch(request).ToList();
 
                     }
 
