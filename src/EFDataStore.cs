@@ -59,7 +59,7 @@ namespace XMLImporter
             if (match != null)
             {
                 MqEventLog.LogError("GetAsync + generatedKey: " + match.Key);
-                ret = match == null ? default(T) : JsonConvert.DeserializeObject<T>(match.Value);
+                ret = JsonConvert.DeserializeObject<T>(match.Value);
             }
             else
             {

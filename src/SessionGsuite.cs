@@ -20,7 +20,7 @@ namespace XMLImporter
     {
         public string AccessToken { get; set; }
         public int ExpiresInSeconds { get; set; }
-        public Int32 IdToken { get; set; }
+        public int IdToken { get; set; }
         public DateTime Issued { get; set; }
         public DateTime IssuedUtc { get; set; }
         public string RefreshToken { get; set; }
