@@ -61,7 +61,7 @@ namespace XMLImporter
                             if (this.IsList(value) && ((IList)value).Count > 0)
                             {
                                 string text = string.Empty;
-                                object obj = ((IList)property.GetValue(current)).Cast<object>().FirstOrDefault();
+                                object obj = ((IList)value).Cast<object>().FirstOrDefault();
                                 if (TryCast(obj, out text))
                                 {
                                     if (this.FieldExists(recordset, property.Name))
@@ -189,7 +189,7 @@ namespace XMLImporter
             MqEventLog.LogWarning("Find Match for AnnotatedLocation: " + text, MqEventLog.EventLogLevel.Trace);
             if (!string.IsNullOrEmpty(text))
             {
-                ChoiceValue choiceValue = (ChoiceValue)this._VNProject.Fields.GetFieldByName("Location").GetChoiceList().MatchValue("Short_Name", text).ToList().FirstOrDefault();
+                ChoiceValue choiceValue = (ChoiceValue)this._VNProject.Fields.GetFieldByName("Location").GetChoiceList().MatchValue("Short_Name", text).FirstOrDefault();
                 if (choiceValue != null)
                 {
                     recordset.Fields["AnnotatedLocation"].Value = choiceValue.ID;
